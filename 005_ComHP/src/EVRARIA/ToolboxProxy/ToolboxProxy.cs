@@ -1,7 +1,6 @@
 using System;
 using Com.HP.App.HPToolkit;
 using Com.HP.App.HPTools;
-using Com.HP.App.HPTools.LogTools;
 using Com.HP.App.HPTools.Registry;
 using Com.HP.App.HPTools.HPDebug;
 using Com.HP.EVRARIA.InstanceFinderLib;

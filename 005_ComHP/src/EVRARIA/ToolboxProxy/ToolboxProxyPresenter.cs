@@ -11,18 +11,6 @@ using System.Security.AccessControl;
 using System.Runtime.Serialization.Formatters.Soap;
 
 using Com.HP.EVRARIA.ToolboxProxyLib;
-using Com.HP.LF.Gateway;
-using Com.HP.EVRARIA.Rsp;
-using Com.HP.LF.Core;
-using Com.HP.LF.Service;
-using Com.HP.HPXML;
-using Com.HP.HPXML.DD;
-using Com.HP.HPXML.Common;
-using Com.HP.HPXML.DD.LEDMObjects;
-using Com.HP.ME.Core;
-using Com.HP.ME.FI.Core;
-using Com.HP.ME.DD.Core;
-using Com.HP.ME.BC.Core;
 using Com.HP.App.HPTools;
 using Com.HP.App.HPTools.HPDebug;
 using Com.HP.App.HPToolkit;
