@@ -46,6 +46,10 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
             {
                 Launch(_args, null, string.Empty);
             }
+            else
+            {
+                Close();
+            }
         }
 
         private void MainUI_Load(object sender, EventArgs e)
@@ -57,7 +61,8 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                 argsLen = _args.Length;
             }
 
-            // With no arguments, _launchInstanceFinderUI stays false and Shown launches nothing.
+            // With no arguments, _launchInstanceFinderUI stays false and Shown launches nothing
+            // and closes the form.
             if (argsLen <= 0)
             {
                 DebugOutput.WriteLine("Missing arguments - need to specify calling.exe /Prod and what to get", 1);

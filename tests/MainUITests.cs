@@ -1,0 +1,46 @@
+using System.Windows.Forms;
+using Com.HP.EVRARIA.InstanceFinderUI;
+using Xunit;
+
+namespace Tests
+{
+    public class MainUITests
+    {
+        public MainUITests()
+        {
+            Printers.Clear();
+            Printers.Add("Office LJ", "HP LaserJet", "USB001");
+            Printers.AddNetworked("Hall LJ", "HP LaserJet", "IP_10", "printer.example");
+            Printers.Add("Other", "HP OfficeJet", "USB002");
+        }
+
+        private static string Launch(string driver, DialogResult result, string chosen)
+        {
+            MainUI main = new MainUI(null);
+            main.usingMock = true;
+            main.setDialogResult((int)result);
+            main.setSelectedDevice(chosen);
+            main.Launch(new[] { "caller.exe", "/prod", driver }, new TestDeviceList(), string.Empty);
+            return main.Commandline;
+        }
+
+        [Fact]
+        public void OnePrinterIsLaunchedWithoutThePicker()
+        {
+            Assert.Equal("/prod \"HP OfficeJet\" /prfn \"Other\" /port \"USB002\"", Launch("HP OfficeJet", DialogResult.Cancel, null));
+        }
+
+        [Fact]
+        public void ThePrinterChosenInThePickerIsLaunched()
+        {
+            Assert.Equal("/prod \"HP LaserJet\" /prfn \"Hall LJ\" /port \"IP_10\"", Launch("HP LaserJet", DialogResult.OK, "Hall LJ"));
+        }
+
+        [Fact]
+        public void NothingIsLaunchedWhenThePickerIsCancelledOrNoPrinterUsesTheDriver()
+        {
+            Assert.Equal("/prod \"HP LaserJet\" ", Launch("HP LaserJet", DialogResult.Cancel, "Hall LJ"));
+            Assert.Equal("/prod \"HP DeskJet\" ", Launch("HP DeskJet", DialogResult.OK, null));
+        }
+    }
+}
