@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using Com.HP.App.HPToolkit;
+using Com.HP.App.HPToolkit.HPDevice;
+using Com.HP.EVRARIA.ToolboxProxy;
+using Com.HP.EVRARIA.ToolboxProxyLib;
+using Xunit;
+
+namespace Tests
+{
+    public class PresenterTests : IDisposable
+    {
+        private class TestView : IToolboxProxyDataView
+        {
+            public bool _connected { get; set; }
+            public string _file { get; set; }
+            public string _url { get; set; }
+            public CErrorData _showError { get; set; }
+            public string SaveFile(string uri, string filename) { return filename; }
+            public bool CloseUI() { return true; }
+        }
+
+        private const string StatusPage = "info_deviceStatus.html_tab=Status-menu=DevStatus.html";
+        private readonly string _port = "USB_" + Guid.NewGuid().ToString("N");
+        private readonly TestView _view = new TestView { _showError = new CErrorData() };
+        private PrinterWebServer _printer;
+        private ClientDevice _device;
+        private IHPLaserJetService _hsc;
+        private ToolboxProxyPresenter _presenter;
+
+        /// <summary>A local printer whose pages the web-server stand-in serves, as the window joins it.</summary>
+        private void Start(string password = "")
+        {
+            _printer = new PrinterWebServer(password);
+            Printers.Clear();
+            Printers.AddLocal("Desk", "HP LaserJet", _port, _printer.Address);
+            ToolboxProxy proxy = new ToolboxProxy();
+            _device = proxy.GetDevice("Desk", null).SelectedDevice;
+            _hsc = proxy.HPLaserJetServiceInstance;
+            _presenter = new ToolboxProxyPresenter(_view, _device, _hsc);
+            _presenter.InitializeObjectManager(_device, _hsc);
+        }
+
+        private string Mirrored(string name)
+        {
+            return Path.Combine(_presenter._masterFolder, name);
+        }
+
+        public void Dispose()
+        {
+            if (_printer != null)
+            {
+                _printer.Dispose();
+            }
+            Directory.Delete(_presenter._masterFolder, true);
+        }
+
+        [Fact]
+        public void MirrorsTheStatusPageAndAllItLinksWithLocalReferences()
+        {
+            Start();
+
+            string file = _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false);
+
+            Assert.Equal(Mirrored(StatusPage), file);
+            string page = File.ReadAllText(file);
+            Assert.DoesNotContain("/hp/device/", page);
+            Assert.Contains("href=\"hp_style.css\"", page);
+            Assert.True(File.Exists(Mirrored("info_supplies.html")));
+            Assert.True(File.Exists(Mirrored("hp_style.css")));
+            Assert.True(File.Exists(Mirrored("hp_logo.gif")));
+        }
+
+        [Fact]
+        public void PostedDataFollowsThePrintersLocation()
+        {
+            Start();
+
+            Assert.Equal(Mirrored("info_supplies.html"), _presenter.GetWebPageFromUrl("/hp/device/info_supplies.html", "copies=2", false));
+            Assert.Contains("Supplies", File.ReadAllText(Mirrored("info_supplies.html")));
+        }
+
+        [Fact]
+        public void APasswordProtectedPrinterAsksForThePasswordThenServesItsPages()
+        {
+            Start("secret");
+
+            Assert.Equal(string.Empty, _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false));
+            Assert.Equal(401, _view._showError.errCode);
+
+            _presenter.SetUserData("Authorization=admin:secret");
+            Assert.Equal(Mirrored(StatusPage), _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false));
+        }
+
+        [Fact]
+        public void APrinterThatStopsAnsweringIsDisconnected()
+        {
+            Start();
+            StopPrinter();
+
+            Assert.Equal(string.Empty, _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false));
+            Assert.Equal(904, _view._showError.errCode);
+            Assert.False(_view._connected);
+        }
+
+        private void StopPrinter()
+        {
+            _printer.Dispose();
+            _printer = null;
+        }
+
+        [Fact]
+        public void TheWindowShowsTheStatusPageElseTheError()
+        {
+            Start();
+            using (ToolboxProxyUI window = new ToolboxProxyUI(_device, _hsc))
+            {
+                Assert.Equal(Mirrored(StatusPage), window._file);
+                Assert.Equal(0, window._showError.errCode);
+            }
+
+            StopPrinter();
+            using (ToolboxProxyUI window = new ToolboxProxyUI(_device, _hsc))
+            {
+                Assert.Null(window._file);
+                Assert.Equal(904, window._showError.errCode);
+            }
+        }
+
+        [Fact]
+        public void AMissingPageIsShownOnlyWhenItIsTheCurrentPage()
+        {
+            Start();
+            _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false);
+
+            _presenter.GetRequest("/hp/device/missing.gif", Mirrored("missing.gif"));
+            Assert.Equal(0, _view._showError.errCode);
+
+            Assert.Equal(string.Empty, _presenter.GetWebPageFromUrl("/hp/device/missing.html", string.Empty, false));
+            Assert.Equal(404, _view._showError.errCode);
+        }
+
+        [Fact]
+        public void RefreshFetchesThePageAndWhatItLinksAgain()
+        {
+            Start();
+            _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false);
+            File.Delete(Mirrored("hp_style.css"));
+
+            _presenter.GetWebPageFromUrl("/hp/device/info_deviceStatus.html?tab=Status&amp;menu=DevStatus&DeviceRefreshClicked", string.Empty, false);
+
+            Assert.True(File.Exists(Mirrored("hp_style.css")));
+        }
+    }
+}
