@@ -8,10 +8,7 @@ namespace Tests
     {
         public DeviceListTests()
         {
-            Printers.Clear();
-            Printers.Add("Office LJ", "HP LaserJet", "USB001");
-            Printers.AddNetworked("Hall LJ", "HP LaserJet", "IP_10", "printer.example");
-            Printers.Add("Other", "HP OfficeJet", "USB002");
+            Printers.AddTwoLaserJetsAndAnOfficeJet();
         }
 
         [Fact]

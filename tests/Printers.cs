@@ -26,6 +26,15 @@ namespace Tests
             Registry.LocalMachine.DeleteSubKeyTree("System", false);
         }
 
+        /// <summary>Only "Office LJ" (USB001) and the networked "Hall LJ" (IP_10) on "HP LaserJet", and "Other" (USB002) on "HP OfficeJet".</summary>
+        public static void AddTwoLaserJetsAndAnOfficeJet()
+        {
+            Clear();
+            Add("Office LJ", "HP LaserJet", "USB001");
+            AddNetworked("Hall LJ", "HP LaserJet", "IP_10", "printer.example");
+            Add("Other", "HP OfficeJet", "USB002");
+        }
+
         public static void Add(string name, string driver, string port)
         {
             Set(Print + @"Printers\" + name, "Printer Driver", driver);
