@@ -53,7 +53,10 @@ namespace Com.HP.App.HPToolkit.HPDevice
         private readonly Hashtable _deviceList = new Hashtable();
         private readonly IHPLaserJetService _service = new ServiceCommunicator();
 
+        // The presenter subscribes; this stand-in does not watch connections, so it never raises it.
+#pragma warning disable 67
         public event DeviceConnectionStateEventHandler DeviceConnectionStateEvent;
+#pragma warning restore 67
 
         /// <param name="driverName">the driver the printers must use; "" for every printer</param>
         public EnumerateClientDeviceList(string driverName)
