@@ -37,9 +37,12 @@ namespace Tests
 
         public static void Add(string name, string driver, string port)
         {
-            Set(Print + @"Printers\" + name, "Printer Driver", driver);
-            Set(Print + @"Printers\" + name, "Port", port);
-            Set(Print + @"Printers\" + name, "Name", name);
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Print + @"Printers\" + name))
+            {
+                key.SetValue("Printer Driver", driver);
+                key.SetValue("Port", port);
+                key.SetValue("Name", name);
+            }
         }
 
         public static void AddNetworked(string name, string driver, string port, string hostName)
