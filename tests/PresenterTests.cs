@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Com.HP.App.HPToolkit;
 using Com.HP.App.HPToolkit.HPDevice;
 using Com.HP.EVRARIA.ToolboxProxy;
@@ -124,6 +127,54 @@ namespace Tests
             {
                 Assert.Null(window._file);
                 Assert.Equal(904, window._showError.errCode);
+            }
+        }
+
+        /// <summary>Answers the window's password dialogs from their own message loop, in turn; then Cancel.</summary>
+        private static Timer AnswerPasswordDialogs(Queue<string> answers)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Modal);
+                if (dialog == null)
+                {
+                    return;
+                }
+                if (answers.Count == 0)
+                {
+                    dialog.CancelButton.PerformClick();
+                    return;
+                }
+                dialog.Controls.OfType<TextBox>().Single().Text = answers.Dequeue();
+                dialog.AcceptButton.PerformClick();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void TheWindowAsksForThePasswordAgainUntilItIsRight()
+        {
+            Start("secret");
+            using (AnswerPasswordDialogs(new Queue<string>(new[] { "wrong", "secret" })))
+            using (ToolboxProxyUI window = new ToolboxProxyUI(_device, _hsc))
+            {
+                Assert.Equal(Mirrored(StatusPage), window._file);
+            }
+        }
+
+        [Fact]
+        public void CancellingThePasswordDialogLeavesTheWindowShowingError401()
+        {
+            Start("secret");
+            Queue<string> answers = new Queue<string>(new[] { "wrong" });
+            using (AnswerPasswordDialogs(answers))
+            using (ToolboxProxyUI window = new ToolboxProxyUI(_device, _hsc))
+            {
+                Assert.Empty(answers);
+                Assert.Null(window._file);
+                Assert.Equal(401, window._showError.errCode);
             }
         }
 

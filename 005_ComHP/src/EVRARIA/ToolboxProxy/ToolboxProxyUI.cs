@@ -43,6 +43,25 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                 _error = value;
                 _errorLbl.Text = "Error " + value.errCode + ": " + value.errUri;
                 value.errDisplayed = true;
+                if (value.errCode == 401)
+                {
+                    // The presenter retries at once with the password handed here; an empty one stops it.
+                    _presenter.SetUserData("Authorization=:" + AskPassword());
+                }
+            }
+        }
+
+        private string AskPassword()
+        {
+            using (Form dialog = new Form { Text = "Password", FormBorderStyle = FormBorderStyle.FixedDialog, ClientSize = new System.Drawing.Size(240, 50) })
+            {
+                TextBox passwordBox = new TextBox { UseSystemPasswordChar = true, Dock = DockStyle.Top };
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Left };
+                Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
+                dialog.Controls.AddRange(new Control[] { ok, cancel, passwordBox });
+                dialog.AcceptButton = ok;
+                dialog.CancelButton = cancel;
+                return dialog.ShowDialog() == DialogResult.OK ? passwordBox.Text : string.Empty;
             }
         }
 
@@ -66,6 +85,10 @@ namespace Com.HP.EVRARIA.ToolboxProxy
             DebugOutput.WriteLine("ToolboxProxyUI: showing <{0}>", DebugOutput.MediumVerbosity, file);
             if (file.Length > 0)
             {
+                if (_error.errCode == 401)
+                {
+                    _errorLbl.Text = string.Empty;
+                }
                 _file = file;
                 _url = _presenter._currentURLpage;
                 _browser.Navigate(file);
