@@ -86,13 +86,21 @@ namespace Tests
         [Fact]
         public void APasswordProtectedPrinterAsksForThePasswordThenServesItsPages()
         {
-            Start("secret");
+            Start("Secret");
 
             Assert.Equal(string.Empty, _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false));
             Assert.Equal(401, _view._showError.errCode);
 
-            _presenter.SetUserData("Authorization=admin:secret");
+            // A wrong password is tried once, for a post as for a page.
+            _presenter.SetUserData("Authorization=admin:wrong");
+            Assert.Equal(string.Empty, _presenter.GetWebPageFromUrl("/hp/device/info_supplies.html", "copies=2", false));
+            Assert.Equal(string.Empty, _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false));
+
+            _presenter.SetUserData("Authorization=admin:Secret");
             Assert.Equal(Mirrored(StatusPage), _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false));
+
+            // The password form's password is kept as typed.
+            Assert.Equal(Mirrored("info_supplies.html"), _presenter.GetWebPageFromUrl("/hp/device/info_supplies.html?password", "Password=Secret", false));
         }
 
         [Fact]

@@ -53,6 +53,7 @@ namespace Com.HP.EVRARIA.ToolboxProxy
         private StringCollection _filesToParse;
         private string _user = string.Empty;
         private string _pwd = string.Empty;
+        private string _pwdRetried = string.Empty;
 
         private Hashtable _uriFileHash;
         private Hashtable _errorList;
@@ -184,7 +185,7 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                         if (uriLc.Contains("password") && dataLc.Contains("password="))
                         {
                             char[] cSplit = { '=', '&' };
-                            string[] sSplit = dataLc.Split(cSplit);
+                            string[] sSplit = data.Split(cSplit);
 
                             int nSplit = sSplit.Count();
 
@@ -192,7 +193,7 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                             {
                                 for (int i = 0; i < nSplit; i++)
                                 {
-                                    if (sSplit[i] == "password" && i + 1 < nSplit)
+                                    if (sSplit[i].ToLower() == "password" && i + 1 < nSplit)
                                     {
                                         _pwd = sSplit[i + 1];
                                     }
@@ -254,8 +255,9 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                 filename = string.Empty;
             }
 
-            if (bResetPassword == true && _pwd != string.Empty)
+            if (bResetPassword == true && _pwd != string.Empty && _pwd != _pwdRetried)
             {
+                _pwdRetried = _pwd;
                 _xmlObjects.Password = _pwd;
                 filename = PostRequest(uri, data, filename);
             }
@@ -783,8 +785,9 @@ namespace Com.HP.EVRARIA.ToolboxProxy
 
             if (bResetPassword == true)
             {
-                if (_pwd != string.Empty)
+                if (_pwd != string.Empty && _pwd != _pwdRetried)
                 {
+                    _pwdRetried = _pwd;
                     _xmlObjects.Password = _pwd;
 
                     if (_filesRetrieved.Contains(filenametoSave))
