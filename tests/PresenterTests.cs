@@ -66,6 +66,7 @@ namespace Tests
             string file = _presenter.GetWebPageFromUrl(string.Empty, string.Empty, false);
 
             Assert.Equal(Mirrored(StatusPage), file);
+            Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), file);
             string page = File.ReadAllText(file);
             Assert.DoesNotContain("/hp/device/", page);
             Assert.Contains("href=\"hp_style.css\"", page);

@@ -506,15 +506,12 @@ namespace Com.HP.EVRARIA.ToolboxProxy
         public string GetTempFolderPath(string portname)
         {
             string temppath = PROXYDIR + portname;
-            string proxyPath = (System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), temppath));
+            string proxyPath = (System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), temppath));
 
             if (!(Directory.Exists(proxyPath)))
             {
-                // C:\Documents and Settings\All Users\Application Data\HP\HPEWSProxy\
+                // The user's own folder: C:\Documents and Settings\<user>\Local Settings\Application Data\HP\HPEWSProxy\
                 Directory.CreateDirectory(proxyPath);
-
-                // Need to give EWS folder access to all users.
-                OSUtils.SetEveryoneFullAccessDirectorySecurity(proxyPath);
             }
 
             return proxyPath;
@@ -744,7 +741,6 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                             fs.Write(response.ResponseBuffer, 0, bufferLength);
                             fs.Close();
 
-                            OSUtils.SetEveryoneFullAccessFileSecurity(filenametoSave);
                             retValue = true;
 
 
@@ -1013,8 +1009,6 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                     byte[] info = new UTF8Encoding(true).GetBytes(newData);
                     fs.Write(info, 0, info.Length);
                     fs.Close();
-
-                    OSUtils.SetEveryoneFullAccessFileSecurity(filename);
                 }
             }
         }
@@ -1070,8 +1064,6 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                     byte[] info = new UTF8Encoding(true).GetBytes(origData);
                     fs.Write(info, 0, info.Length);
                     fs.Close();
-
-                    OSUtils.SetEveryoneFullAccessFileSecurity(filename);
                 }
             }
         }
@@ -1169,8 +1161,6 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                     byte[] info = new UTF8Encoding(true).GetBytes(data);
                     fs.Write(info, 0, info.Length);
                     fs.Close();
-
-                    OSUtils.SetEveryoneFullAccessFileSecurity(filename);
                 }
             }
         }
