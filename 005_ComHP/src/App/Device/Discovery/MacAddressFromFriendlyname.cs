@@ -5,6 +5,7 @@ using Com.HP.App.HPTools.HPDebug;
 using Com.HP.App.HPTools.Registry;
 using System.Text;
 
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 
 namespace Com.HP.App.Device.Discovery
@@ -37,8 +38,9 @@ namespace Com.HP.App.Device.Discovery
             portName = m_registry.ReadStringValue(RegistryHive.LocalMachine, printerPath, "Port");
             if (portName != null)
             {
-                // now read the file. This is a serialized Hashtable
+                // now read the file. This is a serialized Hashtable, and nothing else is read from it
                 SoapFormatter sf = new SoapFormatter();
+                sf.Binder = new HashtableOnlyBinder();
                 string filePath = GetLJServiceSettingsPath(portName);
                 if (File.Exists(filePath))
                 {
@@ -87,6 +89,21 @@ namespace Com.HP.App.Device.Discovery
                 .Append("_Storage.bin");
 
             return stringBuilder.ToString();
+        }
+
+        /// <summary>
+        /// Lets the settings file hold a Hashtable alone; any other type stops its reading.
+        /// </summary>
+        private class HashtableOnlyBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName != typeof(Hashtable).FullName)
+                {
+                    throw new SerializationException("Unexpected type in the settings file: " + typeName);
+                }
+                return null;
+            }
         }
     }
 }
