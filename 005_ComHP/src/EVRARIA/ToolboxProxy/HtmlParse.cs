@@ -181,12 +181,12 @@ namespace Com.HP.EVRARIA.ToolboxProxy
             if (link.Contains(".html"))
             {
                 // The value is cut between the first and last single quote. With no quote at all,
-                // the whole value is taken.
+                // the whole value is taken; with a single one, all that follows it.
                 int startIndex = link.IndexOf("'") + 1;
                 int endIndex = link.LastIndexOf("'");
                 if (startIndex == -1)
                     startIndex = 0;
-                if (endIndex == -1)
+                if (endIndex < startIndex)
                     endIndex = link.Length;
                 int count = endIndex - startIndex;
 

@@ -764,6 +764,11 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                 {
                     DebugOutput.WriteLine("Exception caught in GetRequest: {0} {1}", (int)TraceLevel.Trace3, e.Message, e.StackTrace);
                 }
+
+                if (retValue == false)
+                {
+                    _filesRetrieved.Remove(filenametoSave);
+                }
             }
             else
             {
