@@ -1,11 +1,22 @@
+using System.Collections;
 using System.Linq;
+using Com.HP.App.HPToolkit.HPDevice;
 using Com.HP.EVRARIA.InstanceFinderLib;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
 {
     public class DeviceListTests
     {
+        private class NoDevices : IEnumerateClientDeviceList
+        {
+            public Hashtable DeviceList
+            {
+                get { return null; }
+            }
+        }
+
         public DeviceListTests()
         {
             Printers.AddTwoLaserJetsAndAnOfficeJet();
@@ -35,6 +46,20 @@ namespace Tests
 
             Assert.Equal("USB001", list.SelectedDevice.PortName);
             Assert.Equal(3, list.GetDeviceList().Count);
+
+            // A printer whose name is no string has no friendly name, and matches none.
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Print\Printers\Other", true))
+            {
+                key.SetValue("Name", 0);
+            }
+            Assert.Equal("USB001", new DeviceList("office lj", null).SelectedDevice.PortName);
+        }
+
+        [Fact]
+        public void AnInjectedListWithoutDevicesSelectsNone()
+        {
+            Assert.Null(new DeviceList("HP LaserJet", "", new NoDevices()).SelectedDevice);
+            Assert.Null(new DeviceList("Office LJ", new NoDevices()).SelectedDevice);
         }
 
         [Fact]

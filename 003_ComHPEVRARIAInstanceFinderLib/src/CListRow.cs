@@ -102,9 +102,9 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // Throws if either name is null, for example a row made by DeviceList created by
-            // friendly name, where the model is null.
-            return (_friendlyName.GetHashCode() << 5 ^ _modelName.GetHashCode()) <<5 ^ _isNetworked.GetHashCode();
+            // A null name hashes as an empty one, for example in a row made by DeviceList created
+            // by friendly name, where the model is null.
+            return ((_friendlyName ?? "").GetHashCode() << 5 ^ (_modelName ?? "").GetHashCode()) <<5 ^ _isNetworked.GetHashCode();
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
 
 
                 // Select device if specified
-                if (null != _ecd)
+                if ((null != _ecd) && (null != GetDeviceList()))
                 {
                     Hashtable devList = GetDeviceList();
                     // A port name is used as the key into the list; an unknown port leaves
@@ -144,7 +144,7 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
 
 
                 // Select device if specified
-                if (null != _ecd)
+                if ((null != _ecd) && (null != GetDeviceList()))
                 {
                     Hashtable devList = GetDeviceList();
                     String fname = friendlyName.ToLower();
@@ -159,8 +159,8 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
                         ClientDevice cd = (ClientDevice)de.Value;
                         String name = cd.FriendlyName;
                         // Case-insensitive match, so "Office LJ" and "office lj" select the same
-                        // device; a device whose FriendlyName is null throws here.
-                        name = name.ToLower();            
+                        // device; a device whose FriendlyName is null matches no name.
+                        name = (name ?? string.Empty).ToLower();            
                         if (name == fname)
                         {
                             _subsetDevList.Add(de.Key, cd);
