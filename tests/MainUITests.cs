@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Windows.Forms;
+using Com.HP.EVRARIA.InstanceFinderLib;
 using Com.HP.EVRARIA.InstanceFinderUI;
 using Xunit;
 
@@ -38,6 +40,25 @@ namespace Tests
         {
             Assert.Equal("/prod \"HP LaserJet\" ", Launch("HP LaserJet", DialogResult.Cancel, "Hall LJ"));
             Assert.Equal("/prod \"HP DeskJet\" ", Launch("HP DeskJet", DialogResult.OK, null));
+        }
+
+        [Fact]
+        public void ThePickersOkTakesASelectedPrinterOnly()
+        {
+            using (InstanceFinderUI picker = new InstanceFinderUI(string.Empty))
+            {
+                picker._displayList = new List<CListRow> { new CListRow("Office LJ", "HP LaserJet", false), new CListRow("Hall LJ", "HP LaserJet", true) };
+                picker.Show();
+                ListView rows = (ListView)picker.Controls.Find("_DisplayListBox", true)[0];
+                Button ok = (Button)picker.Controls.Find("_OkBtn", true)[0];
+
+                rows.Items[1].Selected = true;
+                rows.Items[1].Selected = false;
+                ok.PerformClick();
+
+                Assert.False(ok.Enabled);
+                Assert.Null(picker._selection);
+            }
         }
     }
 }

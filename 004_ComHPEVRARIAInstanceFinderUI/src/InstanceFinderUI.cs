@@ -78,7 +78,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
 
         ~InstanceFinderUI()
         {
-            Dispose();            
+            Dispose(false);
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
         /// </summary>
         private string getSelection()
         {           
-            int index = _DisplayListBox.SelectedIndices[0];
+            int index = _DisplayListBox.SelectedIndices.Count > 0 ? _DisplayListBox.SelectedIndices[0] : -1;
             if (index >= 0)
             {
                 ListViewItem item = _DisplayListBox.Items[index];
@@ -186,13 +186,13 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                     ListViewItem lvItem = new ListViewItem(new string[] {item.getFriendlyName(), 
                                                         item.getModelName(), connection });
                     _DisplayListBox.Items.Add(lvItem);
-                    width = item.getModelName().Length;
+                    width = Math.Max(width, item.getModelName().Length);
                 }
 
 
                 _DisplayListBox.EndUpdate();
                 column0.AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);                
-                // The width comes from the model name of the last row, at 10 pixels per character.
+                // The width comes from the longest model name, at 10 pixels per character.
                 // For example, 12 characters gives 120 pixels.
                 column1.Width = width*10; 
                 column2.AutoResize(ColumnHeaderAutoResizeStyle.HeaderSize);
@@ -221,6 +221,11 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                     _OkBtn.Enabled = true;
                     _OkBtn.Click += _OkBtn_Click;
                 }
+            }
+            else
+            {
+                // A row that is deselected takes OK away again.
+                _OkBtn.Enabled = false;
             }
         }
 
