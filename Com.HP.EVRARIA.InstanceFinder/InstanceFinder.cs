@@ -43,7 +43,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 
 					// Only the first "/prod" counts, and the value after it is required; a
 					// trailing "/prod" is ignored.
-					int index = (int )Array.IndexOf(args as string[], "/prod");
+					int index = Array.IndexOf(args, "/prod");
 					if ((index >= 0)	&&
 						(index < len)	&&
 						(index + 1 < len))
@@ -52,7 +52,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 						DebugOutput.WriteLine("commandline param /prod {0}", 3, _driverName + " found");
 					}
 					
-					index = (int )Array.IndexOf(args as string[], "/port");
+					index = Array.IndexOf(args, "/port");
 					if ((index >= 0) &&
 						(index < len) &&
 						(index + 1 < len))
@@ -61,7 +61,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 						DebugOutput.WriteLine("commandline param /port {0}", 3, _portName + " found");
 					}
 
-					index = (int )Array.IndexOf(args as string[], "/getPrfn");
+					index = Array.IndexOf(args, "/getPrfn");
 					if ((index >= 0) &&
 						(index < len))
 					{
@@ -70,7 +70,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 						DebugOutput.WriteLine("commandline param /getPrfn found", 3);
 					}
 
-					index = (int)Array.IndexOf(args as string[], "/getPort");
+					index = Array.IndexOf(args, "/getPort");
 					if ((index >= 0) &&
 						(index < len))
 					{

@@ -168,7 +168,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                 DebugOutput.WriteLine("Launch: ifDisplayUI returned false. Not showing InstanceFinder UI", 3);
                 // Without the picker, the calling exe is launched only when the device list has at
                 // least one entry.
-                if((object)dl != null && dl.GetDeviceList() != null && dl.GetDeviceList().Count  > 0)
+                if(dl != null && dl.GetDeviceList() != null && dl.GetDeviceList().Count  > 0)
                 {
                     launch = true;
                 }
