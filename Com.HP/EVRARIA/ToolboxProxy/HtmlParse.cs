@@ -214,16 +214,14 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                 {
                     foreach (HtmlNode n in node.ChildNodes)
                     {
-                        string innerHtml = n.InnerHtml;
-                        string s = innerHtml;
+                        string s = n.InnerHtml;
                         string search = "<img src=";
                         // Each pass cuts s past the match it found, so the loop ends.
-                        while (s.Contains("<img src="))
+                        while (s.Contains(search))
                         {
-                            int pos1 = s.IndexOf("<img src=");
+                            int pos1 = s.IndexOf(search);
                             pos1 += search.Length;
-                            string subString = s.Substring(pos1);
-                            s = subString;
+                            s = s.Substring(pos1);
 
                             string src = string.Empty;
                             // A quoted src runs to the closing quote. An unquoted one runs to the

@@ -179,8 +179,8 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                             _filesParsed.Remove(newFilename);
                         }
 
-                        string uriLc = workingURI; uriLc = uriLc.ToLower();
-                        string dataLc = data; dataLc = dataLc.ToLower();
+                        string uriLc = workingURI.ToLower();
+                        string dataLc = data.ToLower();
 
                         if (uriLc.Contains("password") && dataLc.Contains("password="))
                         {
