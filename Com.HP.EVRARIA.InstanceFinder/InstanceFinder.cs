@@ -49,7 +49,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 						(index + 1 < len))
 					{
 						_driverName = (string)args.GetValue(index + 1);
-						DebugOutput.WriteLine("commandline param /prod {0}", 3, _driverName + " found");
+						DebugOutput.WriteLine("commandline param /prod {0}", DebugOutput.HighVerbosity, _driverName + " found");
 					}
 					
 					index = Array.IndexOf(args, "/port");
@@ -58,7 +58,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 						(index + 1 < len))
 					{
 						_portName = (string)args.GetValue(index + 1);
-						DebugOutput.WriteLine("commandline param /port {0}", 3, _portName + " found");
+						DebugOutput.WriteLine("commandline param /port {0}", DebugOutput.HighVerbosity, _portName + " found");
 					}
 
 					index = Array.IndexOf(args, "/getPrfn");
@@ -67,7 +67,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 					{
 						_getFriendlyName = true;
                         args[index] = "";
-						DebugOutput.WriteLine("commandline param /getPrfn found", 3);
+						DebugOutput.WriteLine("commandline param /getPrfn found", DebugOutput.HighVerbosity);
 					}
 
 					index = Array.IndexOf(args, "/getPort");
@@ -76,7 +76,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 					{
 						_getPortName = true;
                         args[index] = "";
-						DebugOutput.WriteLine("commandline param /getPort found", 3);
+						DebugOutput.WriteLine("commandline param /getPort found", DebugOutput.HighVerbosity);
 					}
 
 					// Blanked entries are skipped, so args[0] and the /getPrfn and /getPort flags
@@ -103,7 +103,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
 					// friendly name and port are returned.
 					if(_driverName == "")
 					{
-						DebugOutput.WriteLine("Missing arguments - need to specify what to get", 1);
+						DebugOutput.WriteLine("Missing arguments - need to specify what to get", DebugOutput.LowVerbosity);
 					}
 					else if(!_getFriendlyName && !_getPortName)
 					{
@@ -113,15 +113,15 @@ namespace Com.HP.EVRARIA.InstanceFinder
 				}
 				else
 				{
-					DebugOutput.WriteLine("Missing arguments - need to specify calling assembly", 1);
+					DebugOutput.WriteLine("Missing arguments - need to specify calling assembly", DebugOutput.LowVerbosity);
 				}
 			}
 			else
 			{
-				DebugOutput.WriteLine("Missing arguments - need to specify what to get", 1);
+				DebugOutput.WriteLine("Missing arguments - need to specify what to get", DebugOutput.LowVerbosity);
 			} 
 
-            DebugOutput.WriteLine("Commandline is <{0}>", 3, _commandline);
+            DebugOutput.WriteLine("Commandline is <{0}>", DebugOutput.HighVerbosity, _commandline);
 		}
 
 		public bool ifDisplayUI(DeviceList dl)
@@ -132,7 +132,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
                 number = _devList.Count;
                 if (_devList.Count <= 0)
                 {
-                    DebugOutput.WriteLine("no device installed", 1);
+                    DebugOutput.WriteLine("no device installed", DebugOutput.LowVerbosity);
                     _selectedDevice = null;
                 }
                 else if (_devList.Count == 1)
@@ -147,7 +147,7 @@ namespace Com.HP.EVRARIA.InstanceFinder
             // shown only for two or more matches.
             if (number <= 1)
             {
-                DebugOutput.WriteLine("ifDisplayUI returned false since numberOfItems in DevList is {0}", 3, number.ToString());
+                DebugOutput.WriteLine("ifDisplayUI returned false since numberOfItems in DevList is {0}", DebugOutput.HighVerbosity, number.ToString());
                 return false;
             }
             return true;
@@ -208,13 +208,13 @@ namespace Com.HP.EVRARIA.InstanceFinder
 				_commandline += quotedArg + selectedDevice.PortName + quotedArg;
 			}
 
-			DebugOutput.WriteLine("LaunchCallingExe: Commandline is <{0}", 3, _commandline + ">");
+			DebugOutput.WriteLine("LaunchCallingExe: Commandline is <{0}", DebugOutput.HighVerbosity, _commandline + ">");
 
 			try
 			{
                 if (_usingMock)
                 {
-                    DebugOutput.WriteLine("LaunchCallingExe: Process.Start : <{0}", 3, _commandline + ">");
+                    DebugOutput.WriteLine("LaunchCallingExe: Process.Start : <{0}", DebugOutput.HighVerbosity, _commandline + ">");
                 }
                 else
                 {
@@ -226,14 +226,14 @@ namespace Com.HP.EVRARIA.InstanceFinder
 			}
 			catch(System.IO.FileNotFoundException fnfe)
 			{
-				DebugOutput.WriteLine("LaunchCallingExe: FileNotFoundException caught {0}", 1, fnfe.FileName + " : {0}", 
+				DebugOutput.WriteLine("LaunchCallingExe: FileNotFoundException caught {0}", DebugOutput.LowVerbosity, fnfe.FileName + " : {0}", 
 					3, fnfe.Message );
 			}
 			catch(Exception ex)
 			{
-				DebugOutput.WriteLine("LaunchCallingExe: Exception caught {0}", 1, ex.Message);
+				DebugOutput.WriteLine("LaunchCallingExe: Exception caught {0}", DebugOutput.LowVerbosity, ex.Message);
 			}
-            DebugOutput.WriteLine("LaunchCallingExe: Exitting", 3);
+            DebugOutput.WriteLine("LaunchCallingExe: Exitting", DebugOutput.HighVerbosity);
         }
 
 		public ClientDevice SelectedDevice

@@ -97,7 +97,7 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
             }
             else
             {
-                DebugOutput.WriteLine("driverName has to be specified", 1);
+                DebugOutput.WriteLine("driverName has to be specified", DebugOutput.LowVerbosity);
             }
         }
 
@@ -178,7 +178,7 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
             }
             else
             {
-                DebugOutput.WriteLine("friendlyName has to be specified", 1);
+                DebugOutput.WriteLine("friendlyName has to be specified", DebugOutput.LowVerbosity);
             }
         }
 
@@ -262,7 +262,7 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
             }
             catch (Exception e)
             {
-                DebugOutput.WriteLine("CreateEcd(drive,port) : System Exception caught {0}", 3, e.Message);
+                DebugOutput.WriteLine("CreateEcd(drive,port) : System Exception caught {0}", DebugOutput.HighVerbosity, e.Message);
             }
             // On failure null is returned and _ecd stays null, so no device gets selected.
             return null;
@@ -291,7 +291,7 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
             }
             catch (Exception e)
             {
-                DebugOutput.WriteLine("CreateEcd(friendlyname) : System Exception caught {0}", 3, e.Message);
+                DebugOutput.WriteLine("CreateEcd(friendlyname) : System Exception caught {0}", DebugOutput.HighVerbosity, e.Message);
             }
             return null;
         }
@@ -328,7 +328,7 @@ namespace Com.HP.EVRARIA.InstanceFinderLib
                     {
                         ClientDevice device = (ClientDevice)enumerator.Value;
                         CListRow listRow = new CListRow(device.FriendlyName, _driverName, device.IsNetworked);
-                        DebugOutput.WriteLine("CreateDisplayList: Added item {0}", 3, listRow.ToString());
+                        DebugOutput.WriteLine("CreateDisplayList: Added item {0}", DebugOutput.HighVerbosity, listRow.ToString());
                         _subsetSelectionList.Add(listRow);
                     }
             }

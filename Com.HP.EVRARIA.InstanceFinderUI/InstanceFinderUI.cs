@@ -39,7 +39,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
         {
             if (culture != null && culture != string.Empty)
             {
-                DebugOutput.WriteLine("InstanceFinderUI::testSetCulture set to {0}", 3, culture);
+                DebugOutput.WriteLine("InstanceFinderUI::testSetCulture set to {0}", DebugOutput.HighVerbosity, culture);
                 testSetCulture(culture);
             }
 
@@ -51,7 +51,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                 this.RightToLeftLayout = true;
             }
 
-            DebugOutput.WriteLine("InstanceFinderUI::Thread.CurrentThread.CurrentUICulture is {0} LCID {1}", 3,
+            DebugOutput.WriteLine("InstanceFinderUI::Thread.CurrentThread.CurrentUICulture is {0} LCID {1}", DebugOutput.HighVerbosity,
                   Thread.CurrentThread.CurrentUICulture.EnglishName, Thread.CurrentThread.CurrentUICulture.LCID);
 
             // Hong Kong (3076) and Macao (5124) Chinese use the Traditional Chinese (1028) resources.
@@ -59,12 +59,12 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
             if (lcid == 3076 || lcid == 5124)
             {
                 lcid = 1028;
-                DebugOutput.WriteLine("InstanceFinderUI remapped to LCID {0}", 3, lcid);
+                DebugOutput.WriteLine("InstanceFinderUI remapped to LCID {0}", DebugOutput.HighVerbosity, lcid);
                 // Both the UI culture and the formatting culture are replaced on the thread, so
                 // GetString calls made from here on resolve against 1028.
                 Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(lcid);
                 Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(lcid);
-                DebugOutput.WriteLine("new InstanceFinderUI::Thread.CurrentThread.CurrentUICulture is {0} LCID {1}", 3,
+                DebugOutput.WriteLine("new InstanceFinderUI::Thread.CurrentThread.CurrentUICulture is {0} LCID {1}", DebugOutput.HighVerbosity,
                       Thread.CurrentThread.CurrentUICulture.EnglishName, Thread.CurrentThread.CurrentUICulture.LCID);
             }
 
@@ -145,7 +145,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
             }
             else
             {
-                DebugOutput.WriteLine("Nothing selected", 3);
+                DebugOutput.WriteLine("Nothing selected", DebugOutput.HighVerbosity);
             }
 
             return _friendlyNameSelected;

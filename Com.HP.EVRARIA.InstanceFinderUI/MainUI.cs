@@ -65,16 +65,16 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
             // and closes the form.
             if (argsLen <= 0)
             {
-                DebugOutput.WriteLine("Missing arguments - need to specify calling.exe /Prod and what to get", 1);
+                DebugOutput.WriteLine("Missing arguments - need to specify calling.exe /Prod and what to get", DebugOutput.LowVerbosity);
                 return;
             }
 
-            DebugOutput.WriteLine("InstanceFinder: Command Line _args:{0}", 3, _args.Length);
+            DebugOutput.WriteLine("InstanceFinder: Command Line _args:{0}", DebugOutput.HighVerbosity, _args.Length);
 
             // The check is case-sensitive, so a first argument ending in ".EXE" is rejected.
             if (!_args[0].EndsWith(".exe"))
             {
-                DebugOutput.WriteLine("InstanceFinder: First arg has to be the exe to launch : {0}", 1, _args[0]);
+                DebugOutput.WriteLine("InstanceFinder: First arg has to be the exe to launch : {0}", DebugOutput.LowVerbosity, _args[0]);
                 return;
             }
             _launchInstanceFinderUI = true;
@@ -141,7 +141,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                 }
                 else
                 {   
-                    DebugOutput.WriteLine("Launch: InstanceFinderUI created, now showing UI", 3);
+                    DebugOutput.WriteLine("Launch: InstanceFinderUI created, now showing UI", DebugOutput.HighVerbosity);
                     ds = ifd.ShowDialog(this);
                 }
                 
@@ -149,13 +149,13 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                 // what _ret holds when setDialogResult was never called.
                 if (ds != DialogResult.Cancel)
                 {
-                    DebugOutput.WriteLine("Launch: cancel was not clicked", 3);
+                    DebugOutput.WriteLine("Launch: cancel was not clicked", DebugOutput.HighVerbosity);
                     i_ift.SelectedDevice = i_ift.GetSelectedDevice(ifd._selection);
                     launch = true;
                 }
                 else
                 {
-                    DebugOutput.WriteLine("Launch: cancel was clicked, not launching calling exe", 1);
+                    DebugOutput.WriteLine("Launch: cancel was clicked, not launching calling exe", DebugOutput.LowVerbosity);
                 }
 
                 if (!_usingMock)
@@ -165,7 +165,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
             }
             else
             {
-                DebugOutput.WriteLine("Launch: ifDisplayUI returned false. Not showing InstanceFinder UI", 3);
+                DebugOutput.WriteLine("Launch: ifDisplayUI returned false. Not showing InstanceFinder UI", DebugOutput.HighVerbosity);
                 // Without the picker, the calling exe is launched only when the device list has at
                 // least one entry.
                 if(dl != null && dl.GetDeviceList() != null && dl.GetDeviceList().Count  > 0)
@@ -174,7 +174,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                 }
                 else
 	            {
-                    DebugOutput.WriteLine("Launch: dl is null or count <= 0. Not launching calling exe", 1);
+                    DebugOutput.WriteLine("Launch: dl is null or count <= 0. Not launching calling exe", DebugOutput.LowVerbosity);
 	            }
 
             }
@@ -185,13 +185,13 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
             }
             else
             {
-                DebugOutput.WriteLine("Launch: Something is wrong, launch is false. Not launching calling exe", 1);
+                DebugOutput.WriteLine("Launch: Something is wrong, launch is false. Not launching calling exe", DebugOutput.LowVerbosity);
             }
             // This is copied whether or not a launch happened. Scripts read it through
             // Commandline.
             _command = i_ift._commandline;            
             Close();
-            DebugOutput.WriteLine("Launch: done - this.Close called", 3);
+            DebugOutput.WriteLine("Launch: done - this.Close called", DebugOutput.HighVerbosity);
         }
 
 
