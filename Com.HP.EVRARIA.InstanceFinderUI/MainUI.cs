@@ -121,9 +121,9 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
         public  void Launch (string[] args, IEnumerateClientDeviceList ecd, string culture)
         {
             Boolean launch = false;
-            Com.HP.EVRARIA.InstanceFinder.InstanceFinder i_ift = new Com.HP.EVRARIA.InstanceFinder.InstanceFinder(args);            
-            DeviceList dl = i_ift.GetDeviceList(ecd);
-            if (i_ift.ifDisplayUI(dl))
+            Com.HP.EVRARIA.InstanceFinder.InstanceFinder instanceFinder = new Com.HP.EVRARIA.InstanceFinder.InstanceFinder(args);            
+            DeviceList dl = instanceFinder.GetDeviceList(ecd);
+            if (instanceFinder.ifDisplayUI(dl))
             {                             
                 InstanceFinderUI ifd = new InstanceFinderUI(culture);   
                 ifd._displayList = dl.CreateDisplayList(dl.GetDeviceList());
@@ -137,7 +137,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                     ifd.Show();
                     ifd.Close();
                     ds = _ret;
-                    i_ift.SelectedDevice = i_ift.GetSelectedDevice(_name);
+                    instanceFinder.SelectedDevice = instanceFinder.GetSelectedDevice(_name);
                 }
                 else
                 {   
@@ -150,7 +150,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
                 if (ds != DialogResult.Cancel)
                 {
                     DebugOutput.WriteLine("Launch: cancel was not clicked", DebugOutput.HighVerbosity);
-                    i_ift.SelectedDevice = i_ift.GetSelectedDevice(ifd._selection);
+                    instanceFinder.SelectedDevice = instanceFinder.GetSelectedDevice(ifd._selection);
                     launch = true;
                 }
                 else
@@ -181,7 +181,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
 
             if (launch)
             {
-                i_ift.LaunchCallingExe(i_ift.SelectedDevice);
+                instanceFinder.LaunchCallingExe(instanceFinder.SelectedDevice);
             }
             else
             {
@@ -189,7 +189,7 @@ namespace Com.HP.EVRARIA.InstanceFinderUI
             }
             // This is copied whether or not a launch happened. Scripts read it through
             // Commandline.
-            _command = i_ift._commandline;            
+            _command = instanceFinder._commandline;            
             Close();
             DebugOutput.WriteLine("Launch: done - this.Close called", DebugOutput.HighVerbosity);
         }

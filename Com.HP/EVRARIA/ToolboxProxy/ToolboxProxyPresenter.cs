@@ -165,9 +165,9 @@ namespace Com.HP.EVRARIA.ToolboxProxy
 
                     if (rspBuffer.Contains(".html"))
                     {
-                        string responsebuffer = GetURIFromResponse(devResponse.Location);
+                        string locationUri = GetURIFromResponse(devResponse.Location);
 
-                        string newFilename = System.IO.Path.Combine(_masterFolder, GetFileNameFromURI(responsebuffer, ""));
+                        string newFilename = System.IO.Path.Combine(_masterFolder, GetFileNameFromURI(locationUri, ""));
 
                         if (_filesRetrieved.Contains(newFilename))
                         {
@@ -206,9 +206,9 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                             _xmlObjects.Password = _pwd;
                         }
 
-                        if (!GetRequest(responsebuffer, newFilename))
+                        if (!GetRequest(locationUri, newFilename))
                         {
-                            DebugOutput.WriteLine("PostRequest: Error getting web page : {0}", (int)TraceLevel.Trace3, responsebuffer);
+                            DebugOutput.WriteLine("PostRequest: Error getting web page : {0}", (int)TraceLevel.Trace3, locationUri);
                             isError = true;
                         }
                         else
@@ -458,11 +458,11 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                 rootDir += "\\";
             }
 
-            string rootDirDbcs = rootDir;
+            string rootDirEscaped = rootDir;
 
-            if (rootDirDbcs.Contains(" "))
+            if (rootDirEscaped.Contains(" "))
             {
-                rootDirDbcs = rootDirDbcs.Replace(" ", "%20"); // Look for escape sequence for space
+                rootDirEscaped = rootDirEscaped.Replace(" ", "%20"); // Look for escape sequence for space
             }
 
             // For some reason when the file is saved to disk 
@@ -483,9 +483,9 @@ namespace Com.HP.EVRARIA.ToolboxProxy
                 converted = converted.Replace(rootDir, HPDEVICE);
             }
 
-            if (converted.Contains(rootDirDbcs))
+            if (converted.Contains(rootDirEscaped))
             {
-                converted = converted.Replace(rootDirDbcs, HPDEVICE);
+                converted = converted.Replace(rootDirEscaped, HPDEVICE);
             }
 
             converted = converted.Replace('\\', '/');
@@ -1225,18 +1225,18 @@ namespace Com.HP.EVRARIA.ToolboxProxy
         /// <summary>
         /// Parse the RawHttpCommunicator response and convert it into a URI
         /// </summary>
-        /// <param name="responseBuffer"></param>
+        /// <param name="location"></param>
         /// <returns></returns>
-        private string GetURIFromResponse(string responseBuffer)
+        private string GetURIFromResponse(string location)
         {
-            string converted = responseBuffer;
+            string converted = location;
 
             if (converted.Contains(HPDEVICE))
             {
                 converted = converted.Substring(converted.IndexOf(HPDEVICE));
             }
 
-            DebugOutput.WriteLine("GetURIFromResponse converts {0}  to {1}", (int)TraceLevel.Trace3, responseBuffer, converted);
+            DebugOutput.WriteLine("GetURIFromResponse converts {0}  to {1}", (int)TraceLevel.Trace3, location, converted);
 
             return converted;
         }
